@@ -17,6 +17,7 @@ public class TargetHealth : NetworkBehaviour
             hp.Value = maxHp;
 
             var spawnPoint = GameManager.Instance.GetSpawnPoint(OwnerClientId);
+            GetComponent<NetworkPlayer>().ServerTeleportHome(spawnPoint.position);
 
             GetComponent<PlayerRespawnSimple>()
             .TeleportOwnerClientRpc(
