@@ -13,7 +13,7 @@ public class JobTests
     Vector3 RigCamera => arena.Rig.head.position;
 
     [Fact]
-    public void PlayersJoinTheirTeamsPointsInTurnAndOnlyTheHostsRigMovesToAPoint()
+    public void PlayersJoinTheirTeamsPointsInTurnAndOnlyTheHostsRigMovesThroughOriginElseCamera()
     {
         var (blue, red) = (arena.Spawns.bluePoints, arena.Spawns.redPoints);
         Assert.Equal((0, 1), (arena.Host.TeamIdServer, arena.Remote.TeamIdServer));
@@ -23,9 +23,11 @@ public class JobTests
         Assert.Equal(blue[0].position, RigCamera);
         Assert.Equal(red[1].position, arena.Player(3).transform.position);
         Assert.Equal(blue[1].position, arena.Player(2).transform.position);
-        Assert.Equal(blue[0].position, RigCamera);
         arena.Spawns.bluePoints = new Transform[0];
         Assert.Equal((Vector3.zero, blue[0].position), (arena.Player(0).transform.position, RigCamera));
+        arena.Rig.root = arena.Rig.head;
+        arena.Host.TryTeleportRig(new Vector3(3, 0, 3));
+        Assert.Equal(new Vector3(3, 0, 3), RigCamera);
     }
 
     [Fact]
