@@ -5,7 +5,7 @@ using Unity.XR.CoreUtils;
 using UnityEngine;
 using UnityEngine.XR.Interaction.Toolkit.Interactables;
 
-/// <summary>The engine's part: the arena's scene as the engine loads it, host started.</summary>
+// The engine's part: the arena's scene as the engine loads it, host started.
 public class Arena
 {
     public readonly Material RedMaterial = new("Red"), BlueMaterial = new("Blue");
@@ -83,7 +83,7 @@ public class Arena
         return player;
     }
 
-    /// <summary>The trigger of the hand on the gun: the bullet fired, or null.</summary>
+    // The trigger of the hand on the gun: the bullet fired, or null.
     public ProjectileBullet Fire()
     {
         var before = Bullets.Length;
@@ -91,7 +91,7 @@ public class Arena
         return Bullets.Length > before ? Bullets[^1] : null;
     }
 
-    /// <summary>The physics engine's report of a bullet striking something.</summary>
+    // The physics engine's report of a bullet striking something.
     public static void Hit(Component bullet, Component target) =>
         bullet.gameObject.SendMessage("OnCollisionEnter", new Collision(target.GetComponent<Collider>()));
 

@@ -8,9 +8,7 @@ public class GameManager : MonoBehaviour
 
     void Awake() => Instance = this;
 
-    /// <summary>
-    /// The next spawn point of the client's team: even ids blue, odd ids red, as NetworkPlayer gives teams.
-    /// </summary>
+    // The next spawn point of the client's team: even ids blue, odd ids red, as NetworkPlayer gives teams.
     public Transform GetSpawnPoint(ulong clientId)
     {
         var points = TeamSpawnPoints.Instance;

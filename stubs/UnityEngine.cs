@@ -135,7 +135,6 @@ namespace UnityEngine
 
         public Vector3 localPosition
         {
-            get => parent == null ? position : position - parent.position;
             set => position = parent == null ? value : parent.position + value;
         }
 
@@ -259,7 +258,7 @@ namespace UnityEngine
         public RequireComponent(Type type) => this.type = type;
     }
 
-    /// <summary>The host's part: the scene (a prefab stays out of it), frames, and serialized fields.</summary>
+    // The host's part: the scene (a prefab stays out of it), frames, and serialized fields.
     public static class Engine
     {
         const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;

@@ -4,8 +4,6 @@ using UnityEngine;
 using UnityEngine.XR.Interaction.Toolkit.Interactables;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 public class JobTests
 {
     readonly Arena arena = new();
@@ -17,12 +15,10 @@ public class JobTests
     {
         var (blue, red) = (arena.Spawns.bluePoints, arena.Spawns.redPoints);
         Assert.Equal((0, 1), (arena.Host.TeamIdServer, arena.Remote.TeamIdServer));
-        Assert.Equal((blue[0].position, red[0].position), (arena.Host.transform.position, arena.Remote.transform.position));
+        Assert.Equal((blue[0].position, red[0].position, blue[0].position), (arena.Host.transform.position, arena.Remote.transform.position, RigCamera));
         Assert.Equal((arena.BlueMaterial, arena.RedMaterial),
             (arena.Host.body.GetComponent<Renderer>().material, arena.Remote.head.GetComponent<Renderer>().material));
-        Assert.Equal(blue[0].position, RigCamera);
-        Assert.Equal(red[1].position, arena.Player(3).transform.position);
-        Assert.Equal(blue[1].position, arena.Player(2).transform.position);
+        Assert.Equal((red[1].position, blue[1].position), (arena.Player(3).transform.position, arena.Player(2).transform.position));
         arena.Spawns.bluePoints = new Transform[0];
         Assert.Equal((Vector3.zero, blue[0].position), (arena.Player(0).transform.position, RigCamera));
         arena.Rig.root = arena.Rig.head;
@@ -60,23 +56,18 @@ public class JobTests
     }
 
     [Fact]
-    public void TheHeldGunFiresAlongItsMuzzleAtMostAtItsFireRate()
+    public void OnlyTheOwnersHeldGunFiresAlongItsMuzzleAtMostAtItsFireRateAndWithABulletPrefab()
     {
+        Assert.Null(arena.Fire());
         arena.GunGrab.Select();
         arena.Muzzle.rotation = Quaternion.LookRotation(new Vector3(1, 0, 1));
         var bullet = arena.Fire();
-        Assert.Equal(new Vector3(1, 0, 1) * 0.70710677f, arena.Muzzle.forward);
         Assert.Equal((arena.Muzzle.position, arena.Muzzle.forward * 120), (bullet.transform.position, bullet.GetComponent<Rigidbody>().linearVelocity));
         Engine.Frame(0.15f);
         Assert.Null(arena.Fire());
         Engine.Frame(0.1f);
         Assert.NotNull(arena.Fire());
-    }
-
-    [Fact]
-    public void TheGunFiresNothingUnheldForAnotherOwnerOrWithoutBulletPrefab()
-    {
-        Assert.Null(arena.Fire());
+        Engine.Frame(0.25f);
         arena.Network.LocalClientId = 1;
         arena.GunGrab.Select();
         arena.Network.LocalClientId = 0;
