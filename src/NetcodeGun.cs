@@ -22,7 +22,7 @@ public class NetcodeGun : NetworkBehaviour
     Rigidbody          rb;
     NetworkRigidbody   netRb;
 
-    float   nextFireTime;
+    float   nextFireTime, nextServerFireTime;
     bool    isHeldLocal;
 
     void Awake()
@@ -94,10 +94,12 @@ public class NetcodeGun : NetworkBehaviour
         FireServerRpc(muzzle.position, muzzle.forward);
     }
 
-    [ServerRpc(RequireOwnership = false)]
+    [ServerRpc]
     void FireServerRpc(Vector3 origin, Vector3 dir)
     {
         if (NetworkManager == null || !NetworkManager.IsListening) return;
+        if (Time.time < nextServerFireTime) return;
+        nextServerFireTime = Time.time + 1f / fireRate;
 
         if (bulletPrefab == null) return;
 

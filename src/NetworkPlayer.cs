@@ -82,6 +82,7 @@ public class NetworkPlayer : NetworkBehaviour
     {
         if (!IsServer) return;
 
+        spawnPos.Value = Vector3.zero;   // a home equal to the last must still move the rig
         spawnPos.Value = newPos;
         transform.SetPositionAndRotation(newPos, Quaternion.identity);
         TeleportCounterManager.Instance?.AddTeleport(teamId.Value);

@@ -7,9 +7,15 @@ public class TargetHealth : NetworkBehaviour
 
     NetworkVariable<int> hp = new(100);
 
-    [ServerRpc(RequireOwnership = false)]
-    public void ApplyDamageServerRpc(int dmg)
+    public override void OnNetworkSpawn()
     {
+        if (IsServer) hp.Value = maxHp;
+    }
+
+    [ServerRpc(RequireOwnership = false)]
+    public void ApplyDamageServerRpc(int dmg, ServerRpcParams rpc = default)
+    {
+        if (rpc.Receive.SenderClientId != NetworkManager.ServerClientId) return;
         hp.Value -= dmg;
         if (hp.Value <= 0)
         {

@@ -101,11 +101,13 @@ public class JobTests
     {
         Engine.Frame();
         var (health, blue) = (arena.Host.GetComponent<TargetHealth>(), arena.Counter.Blue);
-        health.ApplyDamageServerRpc(90);
+        health.maxHp = 50;
+        health.OnNetworkSpawn();
+        health.ApplyDamageServerRpc(40);
         Assert.Equal((10, blue), (Arena.Hp(arena.Host), arena.Counter.Blue));
         arena.Rig.root.position = new Vector3(50, 0, 50);
         health.ApplyDamageServerRpc(10);
-        Assert.Equal((100, blue + 1), (Arena.Hp(arena.Host), arena.Counter.Blue));
+        Assert.Equal((50, blue + 1), (Arena.Hp(arena.Host), arena.Counter.Blue));
         Assert.Equal(arena.Spawns.bluePoints[0].position, RigCamera);
         Assert.True(arena.Rig.GetComponent<CharacterController>().enabled);
         Assert.Equal(arena.Rig.root.position, arena.Host.root.position);
@@ -117,8 +119,9 @@ public class JobTests
         var (blue, red, rig, home) = (arena.Counter.Blue, arena.Counter.Red, RigCamera, new Vector3(-12, 0, 5));
         arena.Remote.ServerTeleportHome(home);
         Assert.Equal((home, red + 1, rig), (arena.Remote.transform.position, arena.Counter.Red, RigCamera));
-        arena.Host.ServerTeleportHome(home);
-        Assert.Equal((home, blue + 1, home), (arena.Host.transform.position, arena.Counter.Blue, RigCamera));
+        arena.Rig.root.position = home;
+        arena.Host.ServerTeleportHome(rig);
+        Assert.Equal((rig, blue + 1, rig), (arena.Host.transform.position, arena.Counter.Blue, RigCamera));
     }
 
     [Fact]
