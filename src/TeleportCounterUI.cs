@@ -50,7 +50,6 @@ public class TeleportCounterUI : NetworkBehaviour
 
     private void OnChanged(int _, int __) => UpdateLabels();
 
-    // Keep ORIGINAL mapping: BLUE shows Red.ToString(), RED shows Blue.ToString()
     private void UpdateLabels()
     {
         var inst = TeleportCounterManager.Instance;
